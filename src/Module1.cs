@@ -147,10 +147,9 @@ internal partial class Module1
 
     unsafe internal static void LoadOrderDlg_OnListNotify(CLoadOrderDlg* b, tagNMHDR* pNMHDR, int* pResult)
     {
-        // The flag toggles on every notification, not only when the field at offset 12 is 2.
-        elz = elz == 0 ? 1 : 0;
         if (*(int*)((IntPtr)pNMHDR + 12) == 2)
         {
+            elz = elz == 0 ? 1 : 0;
             // 4144 is LVM_SORTITEMS, so 2 is the sort value and ema the compare callback.
             SendMessageA(*(int*)((IntPtr)b + 20368), 4144u, 2u, ema);
         }
@@ -518,7 +517,6 @@ internal partial class Module1
         int* count = (int*)((IntPtr)pCOb + 4);
         int* lengths = (int*)((IntPtr)pCOb + 8);
         int remaining = lLenSize;
-        bool moved = false;
         int i = iStartAt;
         while (i < *count)
         {
@@ -548,9 +546,8 @@ internal partial class Module1
                     }
                     lengths[i] = fitting;
                     remaining -= fitting;
-                    moved = true;
                 }
-                else if (!moved)
+                else
                 {
                     break;
                 }
