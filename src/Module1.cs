@@ -385,8 +385,8 @@ internal partial class Module1
     /// </summary>
     unsafe internal static double MainFrame_RoundToPrecision(CMainFrame* b, double fVal, int iPrecision)
     {
-        double scale = Math.Pow(10d, (double)iPrecision);
-        return (int)((5d / Math.Pow(10d, (double)(iPrecision + 1)) + fVal) * scale) / scale;
+        double scale = Math.Pow(10d, iPrecision);
+        return (int)((5d / Math.Pow(10d, iPrecision + 1) + fVal) * scale) / scale;
     }
 
     /// <summary>
@@ -754,7 +754,7 @@ internal partial class Module1
 
     unsafe internal static uint FrameWnd_GetState(CFrameWnd* b)
     {
-        return (uint)(*(int*)((IntPtr)b + 212));
+        return (uint)*(int*)((IntPtr)b + 212);
     }
 
     unsafe internal static int CopyFile(sbyte* lpExistingFileName, sbyte* lpNewFileName, int bFailIfExists)
